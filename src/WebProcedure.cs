@@ -20,8 +20,11 @@ namespace AWebProcedureFramework
 		public static string BuildWebProcedureURL(WebProcedureItem item, NameValueCollection parameters)
 		{
 			// アイテム指定ハッシュテーブルへ登録
-			if (!itemTable.ContainsKey(item.ItemIDName))
-				itemTable.Add(item.ItemIDName, item);
+			lock (itemTable)
+			{
+				if (!itemTable.ContainsKey(item.ItemIDName))
+					itemTable.Add(item.ItemIDName, item);
+			}
 
 			// アイテムページURLへ送り返すパラメータの基本
 			StringBuilder bld = new StringBuilder();
