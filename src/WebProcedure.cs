@@ -71,7 +71,7 @@ namespace AWebProcedureFramework
 				case "notify":
 					item.WriteNotifyPageEvent(writer);
 
-					StringBuilder kailb = new StringBuilder();
+					StringBuilder bld = new StringBuilder();
 
 					// Every query key except state is carried over, so target and the caller's
 					// parameters survive into the result URL.
@@ -79,21 +79,21 @@ namespace AWebProcedureFramework
 					{
 						if (key != "state")
 						{
-							kailb.Append((kailb.Length > 0)? "&" : "?");
-							kailb.Append(HttpUtility.UrlEncode(key));
-							kailb.Append("=");
-							kailb.Append(HttpUtility.UrlEncode(request.QueryString[key]));
+							bld.Append((bld.Length > 0)? "&" : "?");
+							bld.Append(HttpUtility.UrlEncode(key));
+							bld.Append("=");
+							bld.Append(HttpUtility.UrlEncode(request.QueryString[key]));
 						}
 					}
 
 					// For example, "?a=1&target=x&state=notify" refreshes to
 					// "?a=1&target=x&state=result".
-					kailb.Append((kailb.Length > 0)? "&" : "?");
-					kailb.Append("state=result");
+					bld.Append((bld.Length > 0)? "&" : "?");
+					bld.Append("state=result");
 
 					// The notice page stays up for RefreshGurdTimeSecond seconds (3) before the
 					// browser reloads the same page as the result step.
-					appendHeader("REFRESH", RefreshGurdTimeSecond.ToString() + "; URL=" + item.PageURL + kailb.ToString());
+					appendHeader("REFRESH", RefreshGurdTimeSecond.ToString() + "; URL=" + item.PageURL + bld.ToString());
 					break;
 
 				case "result":
