@@ -91,9 +91,9 @@ namespace AWebProcedureFramework
 					bld.Append((bld.Length > 0)? "&" : "?");
 					bld.Append("state=result");
 
-					// The notice page stays up for RefreshGurdTimeSecond seconds (3) before the
+					// The notice page stays up for RefreshGuardTimeSecond seconds (3) before the
 					// browser reloads the same page as the result step.
-					appendHeader("REFRESH", RefreshGurdTimeSecond.ToString() + "; URL=" + item.PageURL + bld.ToString());
+					appendHeader("REFRESH", RefreshGuardTimeSecond.ToString() + "; URL=" + item.PageURL + bld.ToString());
 					break;
 
 				case "result":
@@ -107,7 +107,7 @@ namespace AWebProcedureFramework
 			}
 		}
 
-		private static int RefreshGurdTimeSecond = 3;
+		private static int RefreshGuardTimeSecond = 3;
 		private static Hashtable itemTable = new Hashtable();
 		private static WebProcedureItem defaultItem = null;
 	}
